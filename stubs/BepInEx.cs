@@ -7,9 +7,7 @@ namespace BepInEx
 {
     public class BaseUnityPlugin : MonoBehaviour
     {
-        protected BaseUnityPlugin() { Logger = new Logging.ManualLogSource(GetType().Name); }
-
-        protected Logging.ManualLogSource Logger { get; }
+        protected Logging.ManualLogSource Logger { get; } = new Logging.ManualLogSource();
     }
 
     public sealed class BepInPlugin : Attribute { public BepInPlugin(string guid, string name, string version) { } }
@@ -21,10 +19,5 @@ namespace BepInEx
 
 namespace BepInEx.Logging
 {
-    public class ManualLogSource
-    {
-        public ManualLogSource(string sourceName) { SourceName = sourceName; }
-
-        public string SourceName { get; }
-    }
+    public class ManualLogSource { }
 }

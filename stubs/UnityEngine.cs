@@ -165,7 +165,6 @@ namespace UnityEngine
         public WaitForSecondsRealtime(float time) { seconds = time; }
     }
 
-    /// <summary>The stand-in's frame loop: the host's part, which a real engine plays.</summary>
     public static class Engine
     {
         sealed class Routine
@@ -210,7 +209,7 @@ namespace UnityEngine
 
         static bool Runs(MonoBehaviour b) => b != null && b.enabled && b.gameObject.activeInHierarchy;
 
-        /// <summary>Runs a coroutine to its next yield: null waits a frame, WaitForSecondsRealtime its seconds.</summary>
+        // Runs a coroutine to its next yield: null waits a frame, WaitForSecondsRealtime its seconds.
         static void Step(Routine routine)
         {
             if (!routine.body.MoveNext()) { routines.Remove(routine); return; }
