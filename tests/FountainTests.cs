@@ -58,7 +58,7 @@ public class FountainTests : Scene
     public void Only_the_exact_group_is_taken_and_a_missing_mixer_is_awaited_with_one_warning()
     {
         var source = Fountain();
-        Mixer("Environment Main Ambient Quiet");
+        source.outputAudioMixerGroup = Mixer("Environment Main Ambient Quiet");
         Seconds(28);
         Assert.Equal(0, Logged("[Warning]"));
         Seconds(1);

@@ -22,7 +22,7 @@ namespace Skywurst
 
         public bool IsRouted
         {
-            get { return source != null && source.outputAudioMixerGroup != null; }
+            get { return source != null && routed; }
         }
 
         void Awake()
