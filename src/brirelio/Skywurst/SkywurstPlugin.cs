@@ -25,16 +25,10 @@ namespace brirelio.Skywurst
         Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
 
 
-        public SkywurstPlugin()
-        {
-        }
-
         void Awake()
         {
             Logger = base.Logger;
             LoadAssets();
-
-            return;
         }
 
         /// <summary>
