@@ -67,8 +67,7 @@ namespace Skywurst
             {
                 if (m.name != MixerName) continue;
                 // FindMatchingGroups matches by path, so the exact name is checked below.
-                var groups = m.FindMatchingGroups(GroupName);
-                foreach (var g in groups)
+                foreach (var g in m.FindMatchingGroups(GroupName))
                 {
                     if (g.name != GroupName) continue;
                     source.outputAudioMixerGroup = g;
@@ -152,7 +151,7 @@ namespace Skywurst
             if (target != null && target.NVSkySwap == NightVisionSky) target.NVSkySwap = previous;
         }
 
-        System.Collections.IEnumerator Start()
+        IEnumerator Start()
         {
             while (GM.CurrentSceneSettings == null) yield return null;
             target = GM.CurrentSceneSettings;

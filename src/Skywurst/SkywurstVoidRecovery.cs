@@ -21,7 +21,7 @@ namespace Skywurst
         {
             // The check runs at most every 0.1 s of game time, and not before scene settings
             // exist.
-            if (Time.time < nextCheck || FistVR.GM.CurrentSceneSettings == null) return;
+            if (Time.time < nextCheck || GM.CurrentSceneSettings == null) return;
             nextCheck = Time.time + 0.1f;
             RecoverFallenItems();
         }
